@@ -1,0 +1,213 @@
+using System;
+using System.Data.SqlTypes;
+using Microsoft.SqlServer.Server;
+
+/// <summary>
+/// Layout: a null flag, id, pid, then five strings. Both ints come before the strings in Read and
+/// Write, and that order must not change.
+/// </summary>
+[Microsoft.SqlServer.Server.SqlUserDefinedType(Microsoft.SqlServer.Server.Format.UserDefined, IsByteOrdered = true, IsFixedLength = false, MaxByteSize = -1)]
+[Serializable]
+public struct ClassificatorSimple : INullable, IBinarySerialize
+{
+    ///<Summary>
+    /// internal inntial value
+    ///<Summary>
+    private int _id;
+    private int _pid;
+    private String _code;
+    private String _name;
+    private String _data_one;
+    private String _data_two;
+    private String _data_three;
+    private bool _isNull;
+
+    ///<Summary>
+    /// public property. Return data about simple field.
+    ///<Summary>
+    public System.Data.SqlTypes.SqlInt32 id
+    {
+        get
+        {
+            // Returns -1 or 0 for a null instance instead of SQL NULL. Check IsNull first.
+            return (System.Data.SqlTypes.SqlInt32)this._id;
+        }
+    }
+    ///<Summary>
+    /// public property. Return data about simple field.
+    ///<Summary>
+    public System.Data.SqlTypes.SqlInt32 pid
+    {
+        get
+        {
+            // pid behaves like id. A null instance gives -1 from the constructor and 0 from Null.
+            return (System.Data.SqlTypes.SqlInt32)this._pid;
+        }
+    }
+    ///<Summary>
+    /// public property. Return data about simple field.
+    ///<Summary>
+    public System.Data.SqlTypes.SqlString code
+    {
+        get
+        {
+            return (System.Data.SqlTypes.SqlString)this._code;
+        }
+    }
+    ///<Summary>
+    /// public property. Return data about simple field.
+    ///<Summary>
+    public System.Data.SqlTypes.SqlString name
+    {
+        get
+        {
+            return (System.Data.SqlTypes.SqlString)this._name;
+        }
+    }
+    ///<Summary>
+    /// public property. Return data about simple field.
+    ///<Summary>
+    public System.Data.SqlTypes.SqlString data_one
+    {
+        get
+        {
+            return (System.Data.SqlTypes.SqlString)this._data_one;
+        }
+    }
+    ///<Summary>
+    /// public property. Return data about simple field.
+    ///<Summary>
+    public System.Data.SqlTypes.SqlString data_two
+    {
+        get
+        {
+            return (System.Data.SqlTypes.SqlString)this._data_two;
+        }
+    }
+    ///<Summary>
+    /// public property. Return data about simple field.
+    ///<Summary>
+    public System.Data.SqlTypes.SqlString data_three
+    {
+        get
+        {
+            return (System.Data.SqlTypes.SqlString)this._data_three;
+        }
+    }
+    ///<Summary>
+    /// Return bool value when type is Null
+    ///<Summary>
+    public bool IsNull
+    {
+        get
+        {
+            return this._isNull;
+        }
+    }
+    ///<Summary>
+    /// Return Null type
+    ///<Summary>
+    public static ClassificatorSimple Null
+    {
+        get
+        {
+            ClassificatorSimple answer = new ClassificatorSimple();
+            // Only the flag is set, so id and pid stay 0 here, unlike the -1 the constructor
+            // assigns.
+            answer._isNull = true;
+            return answer;
+        }
+    }
+
+    ///<Summary>
+    /// Constructor
+    ///<Summary>
+    public ClassificatorSimple(VelmeFen.EvverexAdministratorService.ClassificatorSimpleSoap value)
+    {
+        // A null service record becomes a null instance.
+        this._isNull = value == null;
+        if (this._isNull)
+        {
+            _id = -1;
+            _pid = -1;
+            _code = null;
+            _name = null;
+            _data_one = null;
+            _data_two = null;
+            _data_three = null;
+        }
+        else
+        {
+            // Both id and pid arrive as text. int.Parse throws on null, non-numeric or
+            // out-of-Int32-range values, so a record whose pid is empty fails even if its id is
+            // valid.
+            _id = int.Parse(value.id);
+            _pid = int.Parse(value.pid);
+            // The strings are kept as given. Write throws on null, so all five must be non-null
+            // for storage.
+            _code = value.code;
+            _name = value.name;
+            _data_one = value.data_one;
+            _data_two = value.data_two;
+            _data_three = value.data_three;
+        }
+    }
+
+    ///<Summary>
+    /// Return string representation of value of type
+    ///<Summary>
+    public override string ToString()
+    {
+        return String.Format("id:{0}, pid:{1}, code:{2}, name:{3}, data_one:{4}, data_two:{5}, data_three:{6}", this._id.ToString(), this._pid.ToString(), this._code, this._name, this._data_one, this._data_two, this._data_three);
+    }
+
+    ///<Summary>
+    /// Function is not implemened
+    ///<Summary>
+    [SqlMethod(OnNullCall = false)]
+    public static ClassificatorSimple Parse(System.Data.SqlTypes.SqlString value)
+    {
+        // Always throws. There is no text input form for this type.
+        throw new Exception("Parse method is not implemented!");
+    }
+
+    ///<Summary>
+    /// Read format field from bin reader
+    ///<Summary>
+    public void Read(System.IO.BinaryReader reader)
+    {
+        // When the flag is true, the rest is skipped and the fields keep their previous values.
+        this._isNull = reader.ReadBoolean();
+        if (!this._isNull)
+        {
+            this._id = reader.ReadInt32();
+            this._pid = reader.ReadInt32();
+            this._code = reader.ReadString();
+            this._name = reader.ReadString();
+            this._data_one = reader.ReadString();
+            this._data_two = reader.ReadString();
+            this._data_three = reader.ReadString();
+        }
+    }
+    ///<Summary>
+    /// Write format field to bin writer
+    ///<Summary>
+    public void Write(System.IO.BinaryWriter writer)
+    {
+        // A null value is stored as just this flag.
+        writer.Write(this._isNull);
+        if (!this._isNull)
+        {
+            writer.Write(this._id);
+            // pid must stay directly after id. Read takes the two Int32 values in this order.
+            writer.Write(this._pid);
+            // BinaryWriter throws on a null string, and this applies to every string below as
+            // well.
+            writer.Write(this._code);
+            writer.Write(this._name);
+            writer.Write(this._data_one);
+            writer.Write(this._data_two);
+            writer.Write(this._data_three);
+        }
+    }
+}
