@@ -11,6 +11,7 @@ using Microsoft.SqlServer.Server;
 using VelmeFen.EvverexAdministratorService;
 using System.Collections.ObjectModel;
 using System.Globalization;
+using DraveNia;
 
 public class AdministratorFunctions
 {

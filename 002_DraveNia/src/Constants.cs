@@ -80,3 +80,21 @@ public static class Constants
 
 	#endregion constants
 }
+
+/// <summary>
+/// Tags that Value writes before each element of its binary form, so that Read knows how to read
+/// it back. They are the stored attribute type codes, so they must not be renumbered either.
+/// </summary>
+public enum AValueT
+{
+	Organization = Constants.ATTRIBUTEDEF_TYPE_ORGANIZATION,
+	User = Constants.ATTRIBUTEDEF_TYPE_USER,
+	Group = Constants.ATTRIBUTEDEF_TYPE_GROUP,
+	Classificator = Constants.ATTRIBUTEDEF_TYPE_CLASSIFICATOR,
+	Department = Constants.ATTRIBUTEDEF_TYPE_DEPARTMENT,
+	Job = Constants.ATTRIBUTEDEF_TYPE_JOB,
+	Objectref = Constants.ATTRIBUTEDEF_TYPE_OBJECT,
+	File = Constants.ATTRIBUTEDEF_TYPE_FILE,
+	FLOAT = Constants.ATTRIBUTEDEF_TYPE_REAL,
+	STRING = Constants.ATTRIBUTEDEF_TYPE_STRING
+}

@@ -1,6 +1,7 @@
 using System;
 using System.Data.SqlTypes;
 using Microsoft.SqlServer.Server;
+using DraveNia;
 
 /// <summary>
 /// Layout: a null flag, id, vid, four strings, isdeleted, size, then the nested consist list in its
