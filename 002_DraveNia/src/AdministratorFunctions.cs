@@ -436,10 +436,10 @@ public class AdministratorFunctions
     }
 
     /// <summary>
-    /// The TableDefinition lists user columns, but the FillRow method is getDepartmentsFillRow with
-    /// twelve outputs. That function and this definition have to agree column by column.
+    /// The TableDefinition lists the twelve department columns of getDepartmentsFillRow. That
+    /// function and this definition have to agree column by column.
     /// </summary>
-    [SqlFunction(DataAccess = DataAccessKind.Read, FillRowMethodName = "getDepartmentsFillRow", TableDefinition = "id int, login nvarchar(255), email nvarchar(255), firstname nvarchar(255), middlename nvarchar(255), lastname nvarchar(255), description nvarchar(1024), timezone nvarchar(255), asorganizationtz int, asinternal int, asldap int, asopenid int, islocked int, isdeleted int, createuser int, modifyuser int, createtime datetime, modifytime datetime, cellnumber nvarchar(25), cellnumber2 nvarchar(25), homenumber nvarchar(25), homenumber2 nvarchar(25), businessnumber nvarchar(25), businessnumber2 nvarchar(25), extnumber nvarchar(25), extnumber2 nvarchar(25), faxnumber nvarchar(25), faxnumber2 nvarchar(25), emailpersonal nvarchar(255), emailbusiness nvarchar(255), emailother nvarchar(255), skype nvarchar(255), skype2 nvarchar(255)")]
+    [SqlFunction(DataAccess = DataAccessKind.Read, FillRowMethodName = "getDepartmentsFillRow", TableDefinition = "id int, oid int, code nvarchar(50), name nvarchar(255), data_one nvarchar(1024), data_two nvarchar(1024), data_three nvarchar(1024), isdeleted int, createuser int, modifyuser int, createtime datetime, modifytime datetime")]
     public static IEnumerable getUserDepartments(SqlInt32 user_id)
     {
         if (user_id.IsNull)
@@ -558,10 +558,10 @@ public class AdministratorFunctions
     }
 
     /// <summary>
-    /// The TableDefinition lists user columns while the FillRow method is getJobsFillRow; the two
-    /// have to agree column by column.
+    /// The TableDefinition lists the fourteen job columns of getJobsFillRow; the two have to agree
+    /// column by column.
     /// </summary>
-    [SqlFunction(DataAccess = DataAccessKind.Read, FillRowMethodName = "getJobsFillRow", TableDefinition = "id int, login nvarchar(255), email nvarchar(255), firstname nvarchar(255), middlename nvarchar(255), lastname nvarchar(255), description nvarchar(1024), timezone nvarchar(255), asorganizationtz int, asinternal int, asldap int, asopenid int, islocked int, isdeleted int, createuser int, modifyuser int, createtime datetime, modifytime datetime, cellnumber nvarchar(25), cellnumber2 nvarchar(25), homenumber nvarchar(25), homenumber2 nvarchar(25), businessnumber nvarchar(25), businessnumber2 nvarchar(25), extnumber nvarchar(25), extnumber2 nvarchar(25), faxnumber nvarchar(25), faxnumber2 nvarchar(25), emailpersonal nvarchar(255), emailbusiness nvarchar(255), emailother nvarchar(255), skype nvarchar(255), skype2 nvarchar(255)")]
+    [SqlFunction(DataAccess = DataAccessKind.Read, FillRowMethodName = "getJobsFillRow", TableDefinition = "id int, pid int, oid int, course int, code nvarchar(50), name nvarchar(255), data_one nvarchar(1024), data_two nvarchar(1024), data_three nvarchar(1024), isdeleted int, createuser int, modifyuser int, createtime datetime, modifytime datetime")]
     public static IEnumerable getUserJobs(SqlInt32 user_id)
     {
         if (user_id.IsNull)
