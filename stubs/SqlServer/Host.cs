@@ -134,9 +134,12 @@ namespace SqlServerStub
             {
                 tokens.Dequeue();
                 string member = Next(tokens);
-                if (tokens.Count > 0 && tokens.Peek() == "(")
+                object[] arguments = tokens.Count > 0 && tokens.Peek() == "(" ? Arguments(tokens) : null;
+                // A member of a NULL instance is NULL, as in T-SQL.
+                if (value == null || value is INullable && ((INullable)value).IsNull)
+                    value = null;
+                else if (arguments != null)
                 {
-                    object[] arguments = Arguments(tokens);
                     MethodInfo method = value.GetType().GetMethods().FirstOrDefault(m => m.Name == member && m.GetParameters().Length == arguments.Length);
                     if (method == null)
                         throw new Exception(String.Format("Cannot find the method {0} of {1}.", member, value.GetType().Name));

@@ -35,7 +35,8 @@ namespace BackEnd.Tests
         internal static string[] Column(object table, string column)
         {
             Table rows = (Table)table;
-            return Enumerable.Range(0, rows.rows.Count).Select(i => rows[i, column].ToString()).ToArray();
+            return Enumerable.Range(0, rows.rows.Count).Select(i => rows[i, column] is SqlDateTime
+                ? ((SqlDateTime)rows[i, column]).Value.ToString("yyyy-MM-dd HH:mm:ss") : rows[i, column].ToString()).ToArray();
         }
 
         [Fact]

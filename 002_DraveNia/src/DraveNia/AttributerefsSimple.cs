@@ -81,9 +81,9 @@ namespace DraveNia
 			if (!_isNull)
 			{
 				int count = reader.ReadInt32();
-				// A list with no references reads back with _items null, and count still reports
-				// 0.
-				_items = count == 0 ? null : new Collection<AttributerefSimple>();
+				// A list with no references reads back empty, so Item and ToString can go through
+				// it.
+				_items = new Collection<AttributerefSimple>();
 				for (int i = 0; i < count; i++)
 				{
 					AttributerefSimple item = new AttributerefSimple();

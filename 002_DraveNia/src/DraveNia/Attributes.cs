@@ -104,8 +104,8 @@ namespace DraveNia
 			if (!_isNull)
 			{
 				int count = reader.ReadInt32();
-				// An empty list reads back with _codes null, which ToString then shows as "NULL".
-				_codes = count == 0 ? null : new List<string>();
+				// An empty list reads back empty, so Add and the other members can go on with it.
+				_codes = new List<string>();
 				for (int i = 0; i < count; i++)
 				{
 					_codes.Add(reader.ReadString());

@@ -74,9 +74,8 @@ namespace DraveNia
 			if (!_isNull)
 			{
 				int count = reader.ReadInt32();
-				// An empty list reads back with _items null rather than empty, and count still
-				// reports 0.
-				_items = count == 0 ? null : new Collection<FileConsistSimple>();
+				// An empty list reads back empty, so ToString can go through it.
+				_items = new Collection<FileConsistSimple>();
 				for (int i = 0; i < count; i++)
 				{
 					FileConsistSimple item = new FileConsistSimple();

@@ -26,8 +26,8 @@ namespace DraveNia
 		[SqlMethod(IsMutator = true)]
 		public void Add(string key, string values)
 		{
-			// The collection is created on the first Add, because an empty value read from binary
-			// has _items null.
+			// The collection is created on the first Add when the value has none yet, as a value
+			// made with new KeyValuesPairs() has not.
 			if (_items == null) { _items = new Collection<KeyValuesPair>(); }
 			// Keys are compared with exact string equality, so "A" and "a" are different keys.
 			int i = IndexOfKey(key).Value;
@@ -133,9 +133,8 @@ namespace DraveNia
 			if (!_isNull)
 			{
 				int count = reader.ReadInt32();
-				// An empty list reads back with _items null, and Add creates the collection again
-				// when needed.
-				_items = count == 0 ? null : new Collection<KeyValuesPair>();
+				// An empty list reads back empty, so ItemByKey can go through it.
+				_items = new Collection<KeyValuesPair>();
 				for (int i = 0; i < count; i++)
 				{
 					KeyValuesPair item = new KeyValuesPair();
