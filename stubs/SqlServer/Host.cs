@@ -236,7 +236,10 @@ namespace SqlServerStub
             return stored;
         }
 
-        static string Text(object value)
+        /// <summary>
+        /// A value as the host prints it: NULL, a time as "yyyy-MM-dd HH:mm:ss", xml as its text.
+        /// </summary>
+        public static string Text(object value)
         {
             if (value == null || value is INullable && ((INullable)value).IsNull)
                 return "NULL";

@@ -30,13 +30,12 @@ namespace BackEnd.Tests
         }
 
         /// <summary>
-        /// The text of one column of a table function's rows.
+        /// The text of one column of a table function's rows, as the host prints it.
         /// </summary>
         internal static string[] Column(object table, string column)
         {
             Table rows = (Table)table;
-            return Enumerable.Range(0, rows.rows.Count).Select(i => rows[i, column] is SqlDateTime
-                ? ((SqlDateTime)rows[i, column]).Value.ToString("yyyy-MM-dd HH:mm:ss") : rows[i, column].ToString()).ToArray();
+            return Enumerable.Range(0, rows.rows.Count).Select(i => Host.Text(rows[i, column])).ToArray();
         }
 
         [Fact]

@@ -51,10 +51,11 @@ namespace BackEnd.Tests
             try
             {
                 AttributerefsSimple attributerefs = (AttributerefsSimple)((Table)Host.Call("getObjectref", 1))[0, "attributerefs"];
-                Assert.Equal(expected, String.Join(",", DraveNiaTests.Column(Host.Call(function, attributerefs.Item(code).value), column)));
+                Table rows = (Table)Host.Call(function, attributerefs.Item(code).value);
+                Assert.Equal(expected, String.Join(",", DraveNiaTests.Column(rows, column)));
                 if (function == "asFiles")
                 {
-                    FileConsistsSimple consist = (FileConsistsSimple)((Table)Host.Call(function, attributerefs.Item(code).value))[0, "consist"];
+                    FileConsistsSimple consist = (FileConsistsSimple)rows[0, "consist"];
                     Assert.Equal(new[] { "page1.png", "page2.png" }, DraveNiaTests.Column(Host.Call("asFileConsists", consist), "name"));
                 }
             }
