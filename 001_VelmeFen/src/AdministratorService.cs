@@ -25,7 +25,8 @@ namespace VelmeFen
         
         /// <summary>
         /// This is the single cached, logged-in proxy. It is null before a successful login, after
-        /// a failed one and after logout. GetAdministratorService creates it, and logout clears it.
+        /// a failed one and after logout. GetAdministratorService creates it, and login and logout
+        /// clear it.
         /// </summary>
         internal static EvverexAdministratorService.AdministratorService _service;
 
@@ -61,11 +62,13 @@ namespace VelmeFen
                 // no separate proxy login is asked for.
                 proxy.Credentials = CredentialCache.DefaultNetworkCredentials;
                             
+                registry.Close();
                 return proxy;
             }
             
             // Null is also the result when ProxyEnable holds any value other than 1, for example
             // 0.
+            registry.Close();
             return null;
         }
 
@@ -90,12 +93,12 @@ namespace VelmeFen
                 CookieContainer cookieContainer = new CookieContainer();
                 _service.CookieContainer = cookieContainer;
                 
-                // The proxy must be assigned before login(), because login is the first request
-                // that goes over the network.
-                _service.Proxy = CheckProxy();
-                
                 try
                 {
+                    // The proxy must be assigned before login(), because login is the first
+                    // request that goes over the network.
+                    _service.Proxy = CheckProxy();
+                    
                     // The service itself decides whether the credentials are valid. A false result
                     // is treated the same as an exception.
                     if (_service.login(_login, _password))
@@ -144,9 +147,13 @@ namespace VelmeFen
             _login = login;
             _password = password;
             
-            // If a service is already cached, it is returned as is. In that case the new
-            // credentials are not sent to the server until the session is cleared by logout or a
-            // failed login.
+            // A cached session is dropped, so that the new credentials are always sent to the
+            // server.
+            if (_service != null)
+            {
+                _service.Dispose();
+                _service = null;
+            }
             return GetAdministratorService() != null;
         }
 

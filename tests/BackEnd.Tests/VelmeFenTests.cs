@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Microsoft.Win32;
 using VelmeFen.EvverexAdministratorService;
 using Xunit;
 
@@ -24,10 +25,32 @@ namespace BackEnd.Tests
         [Fact]
         public void V1_SignsInAndOut_BadCredentialsLeaveNoSession()
         {
+            Assert.False(service.login("admin", "wrong"));
+            Assert.Equal(ServiceFailed, Assert.Throws<Exception>(() => service.getOrganizations()).Message);
+            Assert.True(service.login("admin", "secret"));
             Assert.True(service.logout());
             Assert.False(service.login("admin", "wrong"));
             Assert.Equal(ServiceFailed, Assert.Throws<Exception>(() => service.getOrganizations()).Message);
             Assert.False(service.logout());
+        }
+
+        [Fact]
+        public void V1_AProxyThatCannotBeUsedLeavesNoSession()
+        {
+            RegistryKey settings = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings", true);
+            settings.SetValue("ProxyEnable", 1);
+            settings.SetValue("ProxyServer", "http=proxy:8080;https=proxy:8080");
+            try
+            {
+                Assert.False(service.login("admin", "secret"));
+                Assert.Equal(ServiceFailed, Assert.Throws<Exception>(() => service.getOrganizations()).Message);
+            }
+            finally
+            {
+                settings.DeleteValue("ProxyEnable");
+                settings.DeleteValue("ProxyServer");
+                settings.Close();
+            }
         }
 
         [Fact]
