@@ -143,8 +143,7 @@ public struct ClassificatorSimple : INullable, IBinarySerialize
             // valid.
             _id = int.Parse(value.id);
             _pid = int.Parse(value.pid);
-            // The strings are kept as given. Write throws on null, so all five must be non-null
-            // for storage.
+            // The strings are kept as given. Write stores a null one as an empty string.
             _code = value.code;
             _name = value.name;
             _data_one = value.data_one;
@@ -201,13 +200,12 @@ public struct ClassificatorSimple : INullable, IBinarySerialize
             writer.Write(this._id);
             // pid must stay directly after id. Read takes the two Int32 values in this order.
             writer.Write(this._pid);
-            // BinaryWriter throws on a null string, and this applies to every string below as
-            // well.
-            writer.Write(this._code);
-            writer.Write(this._name);
-            writer.Write(this._data_one);
-            writer.Write(this._data_two);
-            writer.Write(this._data_three);
+            // BinaryWriter throws on a null string, so every string below writes null as empty.
+            writer.Write(this._code ?? String.Empty);
+            writer.Write(this._name ?? String.Empty);
+            writer.Write(this._data_one ?? String.Empty);
+            writer.Write(this._data_two ?? String.Empty);
+            writer.Write(this._data_three ?? String.Empty);
         }
     }
 }

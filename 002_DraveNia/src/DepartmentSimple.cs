@@ -128,7 +128,7 @@ public struct DepartmentSimple : INullable, IBinarySerialize
             // The id is text from the service. int.Parse throws on null, non-numeric or values
             // beyond the Int32 range.
             _id = int.Parse(value.id);
-            // The strings are copied unchanged. Every one must be non-null for Write to succeed.
+            // The strings are copied unchanged. Write stores a null one as an empty string.
             _code = value.code;
             _name = value.name;
             _data_one = value.data_one;
@@ -182,13 +182,12 @@ public struct DepartmentSimple : INullable, IBinarySerialize
         if (!this._isNull)
         {
             writer.Write(this._id);
-            // BinaryWriter.Write(string) throws on null. The same precondition holds for the
-            // writes that follow.
-            writer.Write(this._code);
-            writer.Write(this._name);
-            writer.Write(this._data_one);
-            writer.Write(this._data_two);
-            writer.Write(this._data_three);
+            // BinaryWriter.Write(string) throws on null, so each string writes null as empty.
+            writer.Write(this._code ?? String.Empty);
+            writer.Write(this._name ?? String.Empty);
+            writer.Write(this._data_one ?? String.Empty);
+            writer.Write(this._data_two ?? String.Empty);
+            writer.Write(this._data_three ?? String.Empty);
         }
     }
 }

@@ -114,7 +114,7 @@ public struct FileConsistSimple : INullable, IBinarySerialize
         {
             // The id is text. int.Parse throws on null, non-numeric or out-of-range values.
             _id = int.Parse(value.id);
-            // The strings are kept as received. All four must be non-null, or Write throws.
+            // The strings are kept as received. Write stores a null one as an empty string.
             _name = value.name;
             _revcode = value.revcode;
             _revname = value.revname;
@@ -167,12 +167,11 @@ public struct FileConsistSimple : INullable, IBinarySerialize
         if (!this._isNull)
         {
             writer.Write(this._id);
-            // BinaryWriter.Write(string) throws on null, and this applies to each string write
-            // here.
-            writer.Write(this._name);
-            writer.Write(this._revcode);
-            writer.Write(this._revname);
-            writer.Write(this._revdata);
+            // BinaryWriter.Write(string) throws on null, so each string writes null as empty.
+            writer.Write(this._name ?? String.Empty);
+            writer.Write(this._revcode ?? String.Empty);
+            writer.Write(this._revname ?? String.Empty);
+            writer.Write(this._revdata ?? String.Empty);
         }
     }
 }

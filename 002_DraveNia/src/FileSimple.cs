@@ -174,8 +174,7 @@ public struct FileSimple : INullable, IBinarySerialize
             // value throws and stops the conversion.
             _id = int.Parse(value.id);
             _vid = int.Parse(value.vid);
-            // The four strings are kept as given. Write throws on a null string, so each must be
-            // non-null to store the record.
+            // The four strings are kept as given. Write stores a null one as an empty string.
             _nowname = value.nowname;
             _revcode = value.revcode;
             _revname = value.revname;
@@ -241,11 +240,11 @@ public struct FileSimple : INullable, IBinarySerialize
         {
             writer.Write(this._id);
             writer.Write(this._vid);
-            // BinaryWriter throws on a null string. This applies to all four strings.
-            writer.Write(this._nowname);
-            writer.Write(this._revcode);
-            writer.Write(this._revname);
-            writer.Write(this._revdata);
+            // BinaryWriter throws on a null string, so all four write null as empty.
+            writer.Write(this._nowname ?? String.Empty);
+            writer.Write(this._revcode ?? String.Empty);
+            writer.Write(this._revname ?? String.Empty);
+            writer.Write(this._revdata ?? String.Empty);
             writer.Write(this._isdeleted);
             writer.Write(this._size);
             // The nested list is written last, in its own format, directly into the same stream.

@@ -127,8 +127,7 @@ public struct GroupSimple : INullable, IBinarySerialize
             // int.Parse throws on a null, non-numeric or overflowing id, which aborts the
             // conversion of the whole record.
             _id = int.Parse(value.id);
-            // The strings are copied as received. Write rejects null strings, so all five must be
-            // present for the value to be stored.
+            // The strings are copied as received. Write stores a null one as an empty string.
             _code = value.code;
             _name = value.name;
             _data_one = value.data_one;
@@ -182,13 +181,13 @@ public struct GroupSimple : INullable, IBinarySerialize
         if (!this._isNull)
         {
             writer.Write(this._id);
-            // BinaryWriter throws on a null string. This and the following four writes require
-            // non-null values.
-            writer.Write(this._code);
-            writer.Write(this._name);
-            writer.Write(this._data_one);
-            writer.Write(this._data_two);
-            writer.Write(this._data_three);
+            // BinaryWriter throws on a null string, so this and the following four writes store
+            // null as empty.
+            writer.Write(this._code ?? String.Empty);
+            writer.Write(this._name ?? String.Empty);
+            writer.Write(this._data_one ?? String.Empty);
+            writer.Write(this._data_two ?? String.Empty);
+            writer.Write(this._data_three ?? String.Empty);
         }
     }
 }

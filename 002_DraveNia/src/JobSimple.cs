@@ -142,8 +142,7 @@ public struct JobSimple : INullable, IBinarySerialize
             // overflowing input, such as "2147483648", which is one past Int32.MaxValue.
             _id = int.Parse(value.id);
             _pid = int.Parse(value.pid);
-            // The strings are taken as given. Write throws on any null string, so all five must be
-            // present.
+            // The strings are taken as given. Write stores a null one as an empty string.
             _code = value.code;
             _name = value.name;
             _data_one = value.data_one;
@@ -200,12 +199,12 @@ public struct JobSimple : INullable, IBinarySerialize
             writer.Write(this._id);
             // The two Int32 values must stay in this order, because Read decodes them by position.
             writer.Write(this._pid);
-            // A null string throws here and in each write below.
-            writer.Write(this._code);
-            writer.Write(this._name);
-            writer.Write(this._data_one);
-            writer.Write(this._data_two);
-            writer.Write(this._data_three);
+            // A null string is written as empty here and in each write below.
+            writer.Write(this._code ?? String.Empty);
+            writer.Write(this._name ?? String.Empty);
+            writer.Write(this._data_one ?? String.Empty);
+            writer.Write(this._data_two ?? String.Empty);
+            writer.Write(this._data_three ?? String.Empty);
         }
     }
 }

@@ -120,7 +120,7 @@ public struct ObjectrefSimple : INullable, IBinarySerialize
             _id = int.Parse(value.id);
             _pid = int.Parse(value.pid);
             _defid = int.Parse(value.defid);
-            // description is the only string. Write throws if it is null on a non-null instance.
+            // description is the only string. Write stores null as an empty string.
             _description = value.description;
             _flags = int.Parse(value.flags);
         }
@@ -173,8 +173,8 @@ public struct ObjectrefSimple : INullable, IBinarySerialize
             writer.Write(this._pid);
             writer.Write(this._defid);
             // Written between defid and flags. Read expects exactly this position, and a null
-            // value throws.
-            writer.Write(this._description);
+            // value is written as empty.
+            writer.Write(this._description ?? String.Empty);
             writer.Write(this._flags);
         }
     }

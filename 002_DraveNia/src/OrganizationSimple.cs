@@ -105,8 +105,8 @@ public struct OrganizationSimple : INullable, IBinarySerialize
             // The service sends the id as text. int.Parse throws if it is null, not numeric, or
             // outside the Int32 range, so one bad record fails the whole conversion.
             _id = int.Parse(value.id);
-            // The strings are kept as given and may be null. Write cannot store a null string, so
-            // a non-null instance needs all three.
+            // The strings are kept as given and may be null. Write stores a null one as an empty
+            // string.
             _code = value.code;
             _name = value.name;
             _shortname = value.shortname;
@@ -158,11 +158,11 @@ public struct OrganizationSimple : INullable, IBinarySerialize
         if (!this._isNull)
         {
             writer.Write(this._id);
-            // BinaryWriter.Write(string) throws on null, so code, name and shortname must be
-            // non-null for a non-null instance.
-            writer.Write(this._code);
-            writer.Write(this._name);
-            writer.Write(this._shortname);
+            // BinaryWriter.Write(string) throws on null, so code, name and shortname write null
+            // as empty.
+            writer.Write(this._code ?? String.Empty);
+            writer.Write(this._name ?? String.Empty);
+            writer.Write(this._shortname ?? String.Empty);
         }
     }
 }

@@ -163,9 +163,9 @@ public struct StatusSimple : INullable, IBinarySerialize
 
 	public StatusSimple(StatusSimpleSoap value)
     {
-		// The record counts as null only when id, code and name are all missing; any one present
-		// makes it a real record.
-		_isNull = (value.id == null && value.code == null && value.name == null);
+		// The record counts as null when it is missing or when id, code and name are all missing;
+		// any one present makes it a real record.
+		_isNull = value == null || (value.id == null && value.code == null && value.name == null);
 		
 		if (_isNull)
 		{
@@ -198,7 +198,7 @@ public struct StatusSimple : INullable, IBinarySerialize
 		if (_isNull)
 			return "NULL";
 		else
-			return String.Format("{0}:{1}:{2}", _id, _code.Value, _name.Value);
+			return String.Format("{0}:{1}:{2}", _id, _code.IsNull ? String.Empty : _code.Value, _name.IsNull ? String.Empty : _name.Value);
     }
 
     [SqlMethod(OnNullCall = false)]
@@ -221,8 +221,9 @@ public struct StatusSimple : INullable, IBinarySerialize
 	public void Write(BinaryWriter writer)
 	{
 		writer.Write(_id);
-		writer.Write(_code.Value);
-		writer.Write(_name.Value);
+		// A missing code or name, as in Null, is written as an empty string.
+		writer.Write(_code.IsNull ? String.Empty : _code.Value);
+		writer.Write(_name.IsNull ? String.Empty : _name.Value);
 		writer.Write(_isNull);
 	}
 }

@@ -141,9 +141,8 @@ public struct UserSimple : INullable, IBinarySerialize
             // The id arrives as text. int.Parse throws on null, non-numeric or out-of-range input,
             // such as "3000000000", which is above Int32.MaxValue.
             _id = int.Parse(value.id);
-            // Any of these six strings may be null as received. Write throws on a null string, so
-            // a user with no middle name or description can be built but not serialized unless the
-            // service sends an empty string.
+            // Any of these six strings may be null as received, as for a user with no middle name
+            // or description. Write stores a null one as an empty string.
             _login = value.login;
             _email = value.email;
             _firstname = value.firstname;
@@ -201,13 +200,13 @@ public struct UserSimple : INullable, IBinarySerialize
         {
             writer.Write(this._id);
             // Each string is length-prefixed by BinaryWriter, so the fields need no separators. A
-            // null value throws here.
-            writer.Write(this._login);
-            writer.Write(this._email);
-            writer.Write(this._firstname);
-            writer.Write(this._middlename);
-            writer.Write(this._lastname);
-            writer.Write(this._description);
+            // null value is written as empty.
+            writer.Write(this._login ?? String.Empty);
+            writer.Write(this._email ?? String.Empty);
+            writer.Write(this._firstname ?? String.Empty);
+            writer.Write(this._middlename ?? String.Empty);
+            writer.Write(this._lastname ?? String.Empty);
+            writer.Write(this._description ?? String.Empty);
         }
     }
 }

@@ -179,6 +179,7 @@ namespace BackEnd.Tests
             Assert.Equal("2:open:Open", found[0, "status"].ToString());
             Assert.Equal("Globex", ((AttributerefsSimple)found[0, "attributerefs"]).Item("org").value.AsString(0).Value);
             Assert.Equal(new[] { "1", "2" }, Column(Host.Call("getObjectrefs", 8, null, null), "id"));
+            Assert.Equal(new[] { "NULL" }, Column(Host.Call("getObjectref", 3), "status"));
         }
 
         [Fact]

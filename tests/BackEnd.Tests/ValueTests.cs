@@ -167,6 +167,10 @@ namespace BackEnd.Tests
             Assert.Equal("note:x", attributerefs.Item("note").ToString());
             Assert.True(attributerefs.Item("none").IsNull);
             Assert.Equal("2:open:Open", Stored(new StatusSimple(new StatusSimpleSoap { id = "2", code = "open", name = "Open" })).ToString());
+            StatusSimple closed = new StatusSimple(new StatusSimpleSoap { id = "3", code = "closed" });
+            Assert.Equal("3:closed:", closed.ToString());
+            Assert.Equal("3:closed:", Stored(closed).ToString());
+            Assert.True(Stored(StatusSimple.Null).IsNull);
         }
 
         /// <summary>
