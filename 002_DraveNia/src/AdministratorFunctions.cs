@@ -7,6 +7,7 @@ using System.Data;
 using System.Data.SqlTypes;
 using System.Data.SqlClient;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using Microsoft.SqlServer.Server;
 using VelmeFen.EvverexAdministratorService;
 using System.Collections.ObjectModel;
@@ -19,17 +20,27 @@ public class AdministratorFunctions
     private const string FORMAT_DATETIME = "yyyy-MM-dd HH:mm:ss";
 
     //###SERVICE###
-    public static readonly Dictionary<int, VelmeFen.AdministratorService> srvs = new Dictionary<int, VelmeFen.AdministratorService>();
+    /// <summary>
+    /// The per-session dictionaries are concurrent, since every connection calls in on its own
+    /// thread.
+    /// </summary>
+    public static readonly ConcurrentDictionary<int, VelmeFen.AdministratorService> srvs = new ConcurrentDictionary<int, VelmeFen.AdministratorService>();
     /// <summary>
     /// Per-session cache of object references for getObjectref. It is created on login and dropped
     /// on logout together with the service entry for the same spid.
     /// </summary>
-    public static readonly Dictionary<int, Dictionary<int, ObjectrefComplexSoap>> objectrefsCache = new Dictionary<int, Dictionary<int, ObjectrefComplexSoap>>();
+    public static readonly ConcurrentDictionary<int, Dictionary<int, ObjectrefComplexSoap>> objectrefsCache = new ConcurrentDictionary<int, Dictionary<int, ObjectrefComplexSoap>>();
+    /// <summary>
+    /// The login time of the connection last seen with each spid. SQL Server gives the spid of a
+    /// closed connection to a later one, so a new login time tells that the connection has changed.
+    /// </summary>
+    public static readonly ConcurrentDictionary<int, DateTime> loginTimes = new ConcurrentDictionary<int, DateTime>();
 
     /// <summary>
     /// Returns the session id of the calling connection, obtained through the context connection.
     /// Every per-session dictionary here is keyed by this value, so state belongs to a server
-    /// connection, not to a SQL login or a single query.
+    /// connection, not to a SQL login or a single query. The state that an earlier connection with
+    /// the same spid left without logout is dropped here.
     /// </summary>
     public static int spid()
     {
@@ -38,6 +49,14 @@ public class AdministratorFunctions
             connection.Open();
             SqlCommand command = new SqlCommand("SELECT @@SPID", connection);
             int result = Convert.ToInt32(command.ExecuteScalar());
+            command = new SqlCommand("SELECT login_time FROM sys.dm_exec_sessions WHERE session_id = @@SPID", connection);
+            DateTime loginTime = Convert.ToDateTime(command.ExecuteScalar());
+            if (loginTimes.GetOrAdd(result, loginTime) != loginTime)
+            {
+                srvs.TryRemove(result, out _);
+                objectrefsCache.TryRemove(result, out _);
+                loginTimes[result] = loginTime;
+            }
             connection.Close();
             return result;
         }
@@ -74,8 +93,8 @@ public class AdministratorFunctions
         // connection able to try again.
         if (result == true)
         {
-            AdministratorFunctions.srvs.Add(index, s);
-            AdministratorFunctions.objectrefsCache.Add(index, new Dictionary<int, VelmeFen.EvverexAdministratorService.ObjectrefComplexSoap>());
+            AdministratorFunctions.srvs.TryAdd(index, s);
+            AdministratorFunctions.objectrefsCache.TryAdd(index, new Dictionary<int, VelmeFen.EvverexAdministratorService.ObjectrefComplexSoap>());
         }
          
         return result;
@@ -98,8 +117,8 @@ public class AdministratorFunctions
         
         // The entries are removed only after the service logout call returns. If that call throws,
         // the connection stays registered and logout can be tried again.
-        AdministratorFunctions.srvs.Remove(index);
-        AdministratorFunctions.objectrefsCache.Remove(index);
+        AdministratorFunctions.srvs.TryRemove(index, out _);
+        AdministratorFunctions.objectrefsCache.TryRemove(index, out _);
 
         return result;
     }
@@ -1368,15 +1387,15 @@ public class AdministratorFunctions
                 // One list is reused for every condition; this is correct only because ToArray
                 // below copies it before the next Clear.
                 values.Clear();
-                // The inner loop reads at least one item per key, so a <values> element with no
-                // <item> children still adds one value, namely whatever ReadString returns at that
-                // position.
-                sub.ReadToFollowing("item");
-                do
+                // A <values> element with no <item> children adds no value.
+                if (sub.ReadToFollowing("item"))
                 {
-                    values.Add(sub.ReadString());
+                    do
+                    {
+                        values.Add(sub.ReadString());
+                    }
+                    while (sub.ReadToNextSibling("item"));
                 }
-                while (sub.ReadToNextSibling("item"));
                 sub.Close();
 
                 KeyValuesPairSoap keyValuesPair = new KeyValuesPairSoap();

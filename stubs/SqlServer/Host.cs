@@ -27,6 +27,12 @@ namespace SqlServerStub
         /// </summary>
         public static int Spid = 51;
 
+        /// <summary>
+        /// When the current connection was made, which its session's login_time answers. A later
+        /// connection that SQL Server gives the same id has another.
+        /// </summary>
+        public static DateTime LoginTime = DateTime.Now;
+
         static readonly Regex Tokens = new Regex(@"\s*('(?:[^']|'')*'|-?\d+|\$?\w+|[(),.])");
         static Table _previous;
 

@@ -19,7 +19,8 @@ namespace System.Data.SqlClient
 
     /// <summary>
     /// A command on the context connection. It answers SELECT @@SPID with the host's current
-    /// connection id and refuses any other text.
+    /// connection id, the session's login_time with the time that connection was made, and
+    /// refuses any other text.
     /// </summary>
     public sealed class SqlCommand
     {
@@ -32,9 +33,13 @@ namespace System.Data.SqlClient
 
         public object ExecuteScalar()
         {
+            if (_text.Trim() == LoginTimeQuery)
+                return SqlServerStub.Host.LoginTime;
             if (_text.Trim() != "SELECT @@SPID")
-                throw new NotSupportedException("The SQL Server stand-in runs only SELECT @@SPID, not: " + _text);
+                throw new NotSupportedException("The SQL Server stand-in runs only SELECT @@SPID and " + LoginTimeQuery + ", not: " + _text);
             return SqlServerStub.Host.Spid;
         }
+
+        const string LoginTimeQuery = "SELECT login_time FROM sys.dm_exec_sessions WHERE session_id = @@SPID";
     }
 }

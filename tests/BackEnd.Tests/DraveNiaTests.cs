@@ -52,6 +52,16 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void D1_ALaterConnectionWithTheSameIdIsNotSignedIn()
+        {
+            Host.Call("getObjectref", 1);
+            Host.LoginTime = Host.LoginTime.AddMinutes(1);
+            Assert.False(((SqlBoolean)Host.Call("isLogined")).Value);
+            Assert.Equal(NotInitialized, Assert.Throws<Exception>(() => Host.Call("getObjectref", 1)).Message);
+            Assert.True(((SqlBoolean)Host.Call("login", "admin", "secret")).Value);
+        }
+
+        [Fact]
         public void D2_Organizations()
         {
             Assert.Equal(new[] { "acme", "globex" }, Column(Host.Call("getOrganizations"), "code"));
