@@ -88,10 +88,10 @@ public class AdministratorFunctions
             throw new Exception("Service is already initialized. Use logout before");
 
         VelmeFen.AdministratorService s = new VelmeFen.AdministratorService();
-        result = (bool)s.login(login.Value, password.Value);
+        result = s.login(login.Value, password.Value);
         // The client and an empty cache are stored only on success, so a failed login leaves the
         // connection able to try again.
-        if (result == true)
+        if (result)
         {
             AdministratorFunctions.srvs.TryAdd(index, s);
             AdministratorFunctions.objectrefsCache.TryAdd(index, new Dictionary<int, VelmeFen.EvverexAdministratorService.ObjectrefComplexSoap>());
@@ -113,7 +113,7 @@ public class AdministratorFunctions
             throw new Exception("Service is not initialized. Use login before");
 
         VelmeFen.AdministratorService s = srvs[index];
-        result = (bool)s.logout();
+        result = s.logout();
         
         // The entries are removed only after the service logout call returns. If that call throws,
         // the connection stays registered and logout can be tried again.
@@ -247,22 +247,22 @@ public class AdministratorFunctions
     {
         OrganizationSoap organization = (OrganizationSoap)obj;
 
-        id = (int)Convert.ToInt32(organization.id);
-        code = (string)organization.code;
-        name = (string)organization.name;
-        shortname = (string)organization.shortname;
-        isdeleted = (int)Convert.ToInt32(organization.isdeleted);
+        id = Convert.ToInt32(organization.id);
+        code = organization.code;
+        name = organization.name;
+        shortname = organization.shortname;
+        isdeleted = Convert.ToInt32(organization.isdeleted);
         // An empty timestamp becomes SQL NULL. Any other value must match FORMAT_DATETIME exactly,
         // for example "2020-01-31 13:05:00", or ParseExact throws and the whole query fails. A
         // null string throws on .Length.
         if (organization.createtime.Length == 0)
             createtime = SqlDateTime.Null;
         else
-            createtime = (DateTime)DateTime.ParseExact(organization.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            createtime = DateTime.ParseExact(organization.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
         if (organization.modifytime.Length == 0)
             modifytime = SqlDateTime.Null;
         else
-            modifytime = (DateTime)DateTime.ParseExact(organization.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            modifytime = DateTime.ParseExact(organization.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
     }
 
 
@@ -366,24 +366,24 @@ public class AdministratorFunctions
     {
         GroupSoap group = (GroupSoap)obj;
 
-        id = (int)Convert.ToInt32(group.id);
-        oid = (int)Convert.ToInt32(group.oid);
-        code = (string)group.code;
-        name = (string)group.name;
-        data_one = (string)group.data_one;
-        data_two = (string)group.data_two;
-        data_three = (string)group.data_three;
-        isdeleted = (int)Convert.ToInt32(group.isdeleted);
-        createuser = (int)Convert.ToInt32(group.createuser);
-        modifyuser = (int)Convert.ToInt32(group.modifyuser);
+        id = Convert.ToInt32(group.id);
+        oid = Convert.ToInt32(group.oid);
+        code = group.code;
+        name = group.name;
+        data_one = group.data_one;
+        data_two = group.data_two;
+        data_three = group.data_three;
+        isdeleted = Convert.ToInt32(group.isdeleted);
+        createuser = Convert.ToInt32(group.createuser);
+        modifyuser = Convert.ToInt32(group.modifyuser);
         if (group.createtime.Length == 0)
             createtime = SqlDateTime.Null;
         else
-            createtime = (DateTime)DateTime.ParseExact(group.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            createtime = DateTime.ParseExact(group.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
         if (group.modifytime.Length == 0)
             modifytime = SqlDateTime.Null;
         else
-            modifytime = (DateTime)DateTime.ParseExact(group.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            modifytime = DateTime.ParseExact(group.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     [SqlFunction(DataAccess = DataAccessKind.Read, FillRowMethodName = "getAsGroupsFillRow", TableDefinition = "id int, code nvarchar(50), name nvarchar(255), data_one nvarchar(1024), data_two nvarchar(1024), data_three nvarchar(1024)")]
@@ -488,24 +488,24 @@ public class AdministratorFunctions
     {
         DepartmentSoap department = (DepartmentSoap)obj;
 
-        id = (int)Convert.ToInt32(department.id);
-        oid = (int)Convert.ToInt32(department.oid);
-        code = (string)department.code;
-        name = (string)department.name;
-        data_one = (string)department.data_one;
-        data_two = (string)department.data_two;
-        data_three = (string)department.data_three;
-        isdeleted = (int)Convert.ToInt32(department.isdeleted);
-        createuser = (int)Convert.ToInt32(department.createuser);
-        modifyuser = (int)Convert.ToInt32(department.modifyuser);
+        id = Convert.ToInt32(department.id);
+        oid = Convert.ToInt32(department.oid);
+        code = department.code;
+        name = department.name;
+        data_one = department.data_one;
+        data_two = department.data_two;
+        data_three = department.data_three;
+        isdeleted = Convert.ToInt32(department.isdeleted);
+        createuser = Convert.ToInt32(department.createuser);
+        modifyuser = Convert.ToInt32(department.modifyuser);
         if (department.createtime.Length == 0)
             createtime = SqlDateTime.Null;
         else
-            createtime = (DateTime)DateTime.ParseExact(department.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            createtime = DateTime.ParseExact(department.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
         if (department.modifytime.Length == 0)
             modifytime = SqlDateTime.Null;
         else
-            modifytime = (DateTime)DateTime.ParseExact(department.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            modifytime = DateTime.ParseExact(department.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     [SqlFunction(DataAccess = DataAccessKind.Read, FillRowMethodName = "getAsDepartmentsFillRow", TableDefinition = "id int, code nvarchar(50), name nvarchar(255), data_one nvarchar(1024), data_two nvarchar(1024), data_three nvarchar(1024)")]
@@ -612,26 +612,26 @@ public class AdministratorFunctions
     {
         JobSoap job = (JobSoap)obj;
 
-        id = (int)Convert.ToInt32(job.id);
-        pid = (int)Convert.ToInt32(job.pid);
-        oid = (int)Convert.ToInt32(job.oid);
-        course = (int)Convert.ToInt32(job.course);
-        code = (string)job.code;
-        name = (string)job.name;
-        data_one = (string)job.data_one;
-        data_two = (string)job.data_two;
-        data_three = (string)job.data_three;
-        isdeleted = (int)Convert.ToInt32(job.isdeleted);
-        createuser = (int)Convert.ToInt32(job.createuser);
-        modifyuser = (int)Convert.ToInt32(job.modifyuser);
+        id = Convert.ToInt32(job.id);
+        pid = Convert.ToInt32(job.pid);
+        oid = Convert.ToInt32(job.oid);
+        course = Convert.ToInt32(job.course);
+        code = job.code;
+        name = job.name;
+        data_one = job.data_one;
+        data_two = job.data_two;
+        data_three = job.data_three;
+        isdeleted = Convert.ToInt32(job.isdeleted);
+        createuser = Convert.ToInt32(job.createuser);
+        modifyuser = Convert.ToInt32(job.modifyuser);
         if (job.createtime.Length == 0)
             createtime = SqlDateTime.Null;
         else
-            createtime = (DateTime)DateTime.ParseExact(job.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            createtime = DateTime.ParseExact(job.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
         if (job.modifytime.Length == 0)
             modifytime = SqlDateTime.Null;
         else
-            modifytime = (DateTime)DateTime.ParseExact(job.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            modifytime = DateTime.ParseExact(job.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     [SqlFunction(DataAccess = DataAccessKind.Read, FillRowMethodName = "getAsJobsFillRow", TableDefinition = "id int, pid int, code nvarchar(50), name nvarchar(255), data_one nvarchar(1024), data_two nvarchar(1024), data_three nvarchar(1024)")]
@@ -823,45 +823,45 @@ public class AdministratorFunctions
     {
         UserSoap user = (UserSoap)obj;
 
-        id = (int)Convert.ToInt32(user.id);
-        login = (string)user.login;
-        email = (string)user.email;
-        firstname = (string)user.firstname;
-        middlename = (string)user.middlename;
-        lastname = (string)user.lastname;
-        description = (string)user.description;
-        timezone = (string)user.timezone;
-        asorganizationtz = (int)Convert.ToInt32(user.asorganizationtz);
-        asinternal = (int)Convert.ToInt32(user.asinternal);
-        asldap = (int)Convert.ToInt32(user.asldap);
-        asopenid = (int)Convert.ToInt32(user.asopenid);
-        islocked = (int)Convert.ToInt32(user.islocked);
-        isdeleted = (int)Convert.ToInt32(user.isdeleted);
-        createuser = (int)Convert.ToInt32(user.createuser);
-        modifyuser = (int)Convert.ToInt32(user.modifyuser);
+        id = Convert.ToInt32(user.id);
+        login = user.login;
+        email = user.email;
+        firstname = user.firstname;
+        middlename = user.middlename;
+        lastname = user.lastname;
+        description = user.description;
+        timezone = user.timezone;
+        asorganizationtz = Convert.ToInt32(user.asorganizationtz);
+        asinternal = Convert.ToInt32(user.asinternal);
+        asldap = Convert.ToInt32(user.asldap);
+        asopenid = Convert.ToInt32(user.asopenid);
+        islocked = Convert.ToInt32(user.islocked);
+        isdeleted = Convert.ToInt32(user.isdeleted);
+        createuser = Convert.ToInt32(user.createuser);
+        modifyuser = Convert.ToInt32(user.modifyuser);
         if (user.createtime.Length == 0)
             createtime = SqlDateTime.Null;
         else
-            createtime = (DateTime)DateTime.ParseExact(user.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            createtime = DateTime.ParseExact(user.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
         if (user.modifytime.Length == 0)
             modifytime = SqlDateTime.Null;
         else
-            modifytime = (DateTime)DateTime.ParseExact(user.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
-        cellnumber = (string)user.cellnumber;
-        cellnumber2 = (string)user.cellnumber2;
-        homenumber = (string)user.homenumber;
-        homenumber2 = (string)user.homenumber2;
-        businessnumber = (string)user.businessnumber;
-        businessnumber2 = (string)user.businessnumber2;
-        extnumber = (string)user.extnumber;
-        extnumber2 = (string)user.extnumber2;
-        fax = (string)user.fax;
-        fax2 = (string)user.fax2;
-        emailpersonal = (string)user.emailpersonal;
-        emailbusiness = (string)user.emailbusiness;
-        emailother = (string)user.emailother;
-        skype = (string)user.skype;
-        skype2 = (string)user.skype2;
+            modifytime = DateTime.ParseExact(user.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+        cellnumber = user.cellnumber;
+        cellnumber2 = user.cellnumber2;
+        homenumber = user.homenumber;
+        homenumber2 = user.homenumber2;
+        businessnumber = user.businessnumber;
+        businessnumber2 = user.businessnumber2;
+        extnumber = user.extnumber;
+        extnumber2 = user.extnumber2;
+        fax = user.fax;
+        fax2 = user.fax2;
+        emailpersonal = user.emailpersonal;
+        emailbusiness = user.emailbusiness;
+        emailother = user.emailother;
+        skype = user.skype;
+        skype2 = user.skype2;
     }
 
     [SqlFunction(DataAccess = DataAccessKind.Read, FillRowMethodName = "getAsUsersFillRow", TableDefinition = "id int, login nvarchar(255), email nvarchar(255), firstname nvarchar(255), middlename nvarchar(255), lastname nvarchar(255), description nvarchar(1024)")]
@@ -952,26 +952,26 @@ public class AdministratorFunctions
     {
         ClassificatorSoap classificator = (ClassificatorSoap)obj;
 
-        id = (int)Convert.ToInt32(classificator.id);
-        pid = (int)Convert.ToInt32(classificator.pid);
-        oid = (int)Convert.ToInt32(classificator.oid);
-        course = (int)Convert.ToInt32(classificator.course);
-        code = (string)classificator.code;
-        name = (string)classificator.name;
-        data_one = (string)classificator.data_one;
-        data_two = (string)classificator.data_two;
-        data_three = (string)classificator.data_three;
-        isdeleted = (int)Convert.ToInt32(classificator.isdeleted);
-        createuser = (int)Convert.ToInt32(classificator.createuser);
-        modifyuser = (int)Convert.ToInt32(classificator.modifyuser);
+        id = Convert.ToInt32(classificator.id);
+        pid = Convert.ToInt32(classificator.pid);
+        oid = Convert.ToInt32(classificator.oid);
+        course = Convert.ToInt32(classificator.course);
+        code = classificator.code;
+        name = classificator.name;
+        data_one = classificator.data_one;
+        data_two = classificator.data_two;
+        data_three = classificator.data_three;
+        isdeleted = Convert.ToInt32(classificator.isdeleted);
+        createuser = Convert.ToInt32(classificator.createuser);
+        modifyuser = Convert.ToInt32(classificator.modifyuser);
         if (classificator.createtime.Length == 0)
             createtime = SqlDateTime.Null;
         else
-            createtime = (DateTime)DateTime.ParseExact(classificator.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            createtime = DateTime.ParseExact(classificator.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
         if (classificator.modifytime.Length == 0)
             modifytime = SqlDateTime.Null;
         else
-            modifytime = (DateTime)DateTime.ParseExact(classificator.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            modifytime = DateTime.ParseExact(classificator.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     [SqlFunction(DataAccess = DataAccessKind.Read, FillRowMethodName = "getAsClassificatorsFillRow", TableDefinition = "id int, pid int, code nvarchar(50), name nvarchar(255), data_one nvarchar(1024), data_two nvarchar(1024), data_three nvarchar(1024)")]
@@ -1110,30 +1110,28 @@ public class AdministratorFunctions
     {
         ProcessSoap process = (ProcessSoap)obj;
 
-        id = (int)Convert.ToInt32(process.id);
-        oid = (int)Convert.ToInt32(process.oid);
-        // course is assigned twice; the second assignment below gives the same value.
-        course = (int)Convert.ToInt32(process.course);
-        code = (string)process.code;
-        name = (string)process.name;
-        purpose = (string)process.purpose;
-        description = (string)process.description;
-        segment = (string)process.segment;
-        course = (int)Convert.ToInt32(process.course);
-        category = (int)Convert.ToInt32(process.category);
-        isdeleted = (int)Convert.ToInt32(process.isdeleted);
-        ispublish = (int)Convert.ToInt32(process.ispublish);
-        ispublishall = (int)Convert.ToInt32(process.ispublishall);
-        createuser = (int)Convert.ToInt32(process.createuser);
-        modifyuser = (int)Convert.ToInt32(process.modifyuser);
+        id = Convert.ToInt32(process.id);
+        oid = Convert.ToInt32(process.oid);
+        code = process.code;
+        name = process.name;
+        purpose = process.purpose;
+        description = process.description;
+        segment = process.segment;
+        course = Convert.ToInt32(process.course);
+        category = Convert.ToInt32(process.category);
+        isdeleted = Convert.ToInt32(process.isdeleted);
+        ispublish = Convert.ToInt32(process.ispublish);
+        ispublishall = Convert.ToInt32(process.ispublishall);
+        createuser = Convert.ToInt32(process.createuser);
+        modifyuser = Convert.ToInt32(process.modifyuser);
         if (process.createtime.Length == 0)
             createtime = SqlDateTime.Null;
         else
-            createtime = (DateTime)DateTime.ParseExact(process.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            createtime = DateTime.ParseExact(process.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
         if (process.modifytime.Length == 0)
             modifytime = SqlDateTime.Null;
         else
-            modifytime = (DateTime)DateTime.ParseExact(process.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            modifytime = DateTime.ParseExact(process.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     //###OBJECTDEF PART###
@@ -1201,27 +1199,27 @@ public class AdministratorFunctions
     {
         ObjectdefSoap objectdef = (ObjectdefSoap)obj;
 
-        id = (int)Convert.ToInt32(objectdef.id);
-        pid = (int)Convert.ToInt32(objectdef.pid);
-        code = (string)objectdef.code;
-        name = (string)objectdef.name;
-        description = (string)objectdef.description;
-        oninitbefore = (string)objectdef.oninitbefore;
-        oninitafter = (string)objectdef.oninitafter;
-        onchangebefore = (string)objectdef.onchangebefore;
-        onchangeafter = (string)objectdef.onchangeafter;
-        ispublish = (int)Convert.ToInt32(objectdef.ispublish);
-        isdeleted = (int)Convert.ToInt32(objectdef.isdeleted);
-        createuser = (int)Convert.ToInt32(objectdef.createuser);
-        modifyuser = (int)Convert.ToInt32(objectdef.modifyuser);
+        id = Convert.ToInt32(objectdef.id);
+        pid = Convert.ToInt32(objectdef.pid);
+        code = objectdef.code;
+        name = objectdef.name;
+        description = objectdef.description;
+        oninitbefore = objectdef.oninitbefore;
+        oninitafter = objectdef.oninitafter;
+        onchangebefore = objectdef.onchangebefore;
+        onchangeafter = objectdef.onchangeafter;
+        ispublish = Convert.ToInt32(objectdef.ispublish);
+        isdeleted = Convert.ToInt32(objectdef.isdeleted);
+        createuser = Convert.ToInt32(objectdef.createuser);
+        modifyuser = Convert.ToInt32(objectdef.modifyuser);
         if (objectdef.createtime.Length == 0)
             createtime = SqlDateTime.Null;
         else
-            createtime = (DateTime)DateTime.ParseExact(objectdef.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            createtime = DateTime.ParseExact(objectdef.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
         if (objectdef.modifytime.Length == 0)
             modifytime = SqlDateTime.Null;
         else
-            modifytime = (DateTime)DateTime.ParseExact(objectdef.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            modifytime = DateTime.ParseExact(objectdef.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     //###ATTRIBUTEDEF PART###
@@ -1289,33 +1287,33 @@ public class AdministratorFunctions
     {
         AttributedefSoap attributedef = (AttributedefSoap)obj;
 
-        id = (int)Convert.ToInt32(attributedef.id);
-        objid = (int)Convert.ToInt32(attributedef.objid);
-        vid = (int)Convert.ToInt32(attributedef.vid);
-        code = (string)attributedef.code;
-        name = (string)attributedef.name;
-        hint = (string)attributedef.hint;
-        format1 = (string)attributedef.format1;
-        format2 = (string)attributedef.format2;
-        format3 = (string)attributedef.format3;
-        type = (int)Convert.ToInt32(attributedef.type);
-        showstyle = (int)Convert.ToInt32(attributedef.showstyle);
-        ishistorical = (int)Convert.ToInt32(attributedef.ishistorical);
-        isrequired = (int)Convert.ToInt32(attributedef.isrequired);
-        islist = (int)Convert.ToInt32(attributedef.islist);
-        ismultiple = (int)Convert.ToInt32(attributedef.ismultiple);
-        isdeleted = (int)Convert.ToInt32(attributedef.isdeleted);
-        course = (int)Convert.ToInt32(attributedef.course);
-        createuser = (int)Convert.ToInt32(attributedef.createuser);
-        modifyuser = (int)Convert.ToInt32(attributedef.modifyuser);
+        id = Convert.ToInt32(attributedef.id);
+        objid = Convert.ToInt32(attributedef.objid);
+        vid = Convert.ToInt32(attributedef.vid);
+        code = attributedef.code;
+        name = attributedef.name;
+        hint = attributedef.hint;
+        format1 = attributedef.format1;
+        format2 = attributedef.format2;
+        format3 = attributedef.format3;
+        type = Convert.ToInt32(attributedef.type);
+        showstyle = Convert.ToInt32(attributedef.showstyle);
+        ishistorical = Convert.ToInt32(attributedef.ishistorical);
+        isrequired = Convert.ToInt32(attributedef.isrequired);
+        islist = Convert.ToInt32(attributedef.islist);
+        ismultiple = Convert.ToInt32(attributedef.ismultiple);
+        isdeleted = Convert.ToInt32(attributedef.isdeleted);
+        course = Convert.ToInt32(attributedef.course);
+        createuser = Convert.ToInt32(attributedef.createuser);
+        modifyuser = Convert.ToInt32(attributedef.modifyuser);
         if (attributedef.createtime.Length == 0)
             createtime = SqlDateTime.Null;
         else
-            createtime = (DateTime)DateTime.ParseExact(attributedef.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            createtime = DateTime.ParseExact(attributedef.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
         if (attributedef.modifytime.Length == 0)
             modifytime = SqlDateTime.Null;
         else
-            modifytime = (DateTime)DateTime.ParseExact(attributedef.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            modifytime = DateTime.ParseExact(attributedef.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     //###OBJECTREF PART###
@@ -1509,31 +1507,31 @@ public class AdministratorFunctions
     {
         ObjectrefComplexSoap objectref = (ObjectrefComplexSoap)obj;
 
-        id = (int)Convert.ToInt32(objectref.id);
-        defid = (int)Convert.ToInt32(objectref.defid);
-        description = (string)objectref.description;
+        id = Convert.ToInt32(objectref.id);
+        defid = Convert.ToInt32(objectref.defid);
+        description = objectref.description;
         // An empty flags string becomes SQL NULL instead of 0; any other value must be numeric.
         if (objectref.flags.Length == 0)
             flags = SqlInt32.Null;
         else
-            flags = (int)Convert.ToInt32(objectref.flags);
-        isdeleted = (int)Convert.ToInt32(objectref.isdeleted);
-        createuser = (int)Convert.ToInt32(objectref.createuser);
-        modifyuser = (int)Convert.ToInt32(objectref.modifyuser);
+            flags = Convert.ToInt32(objectref.flags);
+        isdeleted = Convert.ToInt32(objectref.isdeleted);
+        createuser = Convert.ToInt32(objectref.createuser);
+        modifyuser = Convert.ToInt32(objectref.modifyuser);
         if (objectref.createtime.Length == 0)
             createtime = SqlDateTime.Null;
         else
-            createtime = (DateTime)DateTime.ParseExact(objectref.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            createtime = DateTime.ParseExact(objectref.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
         if (objectref.modifytime.Length == 0)
             modifytime = SqlDateTime.Null;
         else
-            modifytime = (DateTime)DateTime.ParseExact(objectref.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            modifytime = DateTime.ParseExact(objectref.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
 
         // The nested attribute and status data are wrapped in the AttributerefsSimple and
         // StatusSimple UDTs so the row can carry them as single columns.
         attributerefs = new AttributerefsSimple(objectref.attributerefs);
         status = new StatusSimple(objectref.status);
-        permission = (int)Convert.ToInt32(objectref.permission);
+        permission = Convert.ToInt32(objectref.permission);
     }
 
     public static void getObjectrefsXMLFillRow(Object obj, 
@@ -1552,24 +1550,24 @@ public class AdministratorFunctions
     {
         ObjectrefXMLSoap objectref = (ObjectrefXMLSoap)obj;
 
-        id = (int)Convert.ToInt32(objectref.id);
-        defid = (int)Convert.ToInt32(objectref.defid);
-        description = (string)objectref.description;
+        id = Convert.ToInt32(objectref.id);
+        defid = Convert.ToInt32(objectref.defid);
+        description = objectref.description;
         if (objectref.flags.Length == 0)
             flags = SqlInt32.Null;
         else
-            flags = (int)Convert.ToInt32(objectref.flags);
-        isdeleted = (int)Convert.ToInt32(objectref.isdeleted);
-        createuser = (int)Convert.ToInt32(objectref.createuser);
-        modifyuser = (int)Convert.ToInt32(objectref.modifyuser);
+            flags = Convert.ToInt32(objectref.flags);
+        isdeleted = Convert.ToInt32(objectref.isdeleted);
+        createuser = Convert.ToInt32(objectref.createuser);
+        modifyuser = Convert.ToInt32(objectref.modifyuser);
         if (objectref.createtime.Length == 0)
             createtime = SqlDateTime.Null;
         else
-            createtime = (DateTime)DateTime.ParseExact(objectref.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            createtime = DateTime.ParseExact(objectref.createtime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
         if (objectref.modifytime.Length == 0)
             modifytime = SqlDateTime.Null;
         else
-            modifytime = (DateTime)DateTime.ParseExact(objectref.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
+            modifytime = DateTime.ParseExact(objectref.modifytime, FORMAT_DATETIME, System.Globalization.CultureInfo.InvariantCulture);
 
         // An empty string becomes SQL NULL. Any other text is encoded as UTF-8 and must be
         // well-formed XML for the SqlXml column.
@@ -1588,7 +1586,7 @@ public class AdministratorFunctions
             MemoryStream xmlStream = new MemoryStream(Encoding.UTF8.GetBytes(objectref.status));
             status = new SqlXml(xmlStream);
         }
-        permission = (int)Convert.ToInt32(objectref.permission);
+        permission = Convert.ToInt32(objectref.permission);
     }
     
     [SqlFunction(DataAccess = DataAccessKind.Read, FillRowMethodName = "getAsObjectrefsFillRow", TableDefinition = "id int, pid int, defid int, description nvarchar(1024), flags int")]
