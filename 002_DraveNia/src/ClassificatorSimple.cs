@@ -30,7 +30,7 @@ public struct ClassificatorSimple : INullable, IBinarySerialize
         get
         {
             // Returns -1 or 0 for a null instance instead of SQL NULL. Check IsNull first.
-            return (System.Data.SqlTypes.SqlInt32)this._id;
+            return this._id;
         }
     }
     ///<Summary>
@@ -41,7 +41,7 @@ public struct ClassificatorSimple : INullable, IBinarySerialize
         get
         {
             // pid behaves like id. A null instance gives -1 from the constructor and 0 from Null.
-            return (System.Data.SqlTypes.SqlInt32)this._pid;
+            return this._pid;
         }
     }
     ///<Summary>
@@ -51,7 +51,7 @@ public struct ClassificatorSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._code;
+            return this._code;
         }
     }
     ///<Summary>
@@ -61,7 +61,7 @@ public struct ClassificatorSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._name;
+            return this._name;
         }
     }
     ///<Summary>
@@ -71,7 +71,7 @@ public struct ClassificatorSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._data_one;
+            return this._data_one;
         }
     }
     ///<Summary>
@@ -81,7 +81,7 @@ public struct ClassificatorSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._data_two;
+            return this._data_two;
         }
     }
     ///<Summary>
@@ -91,7 +91,7 @@ public struct ClassificatorSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._data_three;
+            return this._data_three;
         }
     }
     ///<Summary>

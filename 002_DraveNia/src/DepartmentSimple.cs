@@ -30,7 +30,7 @@ public struct DepartmentSimple : INullable, IBinarySerialize
         {
             // A null instance still reports a number here, either -1 or 0, so IsNull has to be
             // checked separately.
-            return (System.Data.SqlTypes.SqlInt32)this._id;
+            return this._id;
         }
     }
     ///<Summary>
@@ -40,7 +40,7 @@ public struct DepartmentSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._code;
+            return this._code;
         }
     }
     ///<Summary>
@@ -50,7 +50,7 @@ public struct DepartmentSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._name;
+            return this._name;
         }
     }
     ///<Summary>
@@ -60,7 +60,7 @@ public struct DepartmentSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._data_one;
+            return this._data_one;
         }
     }
     ///<Summary>
@@ -70,7 +70,7 @@ public struct DepartmentSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._data_two;
+            return this._data_two;
         }
     }
     ///<Summary>
@@ -80,7 +80,7 @@ public struct DepartmentSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._data_three;
+            return this._data_three;
         }
     }
     ///<Summary>

@@ -28,7 +28,7 @@ public struct FileConsistSimple : INullable, IBinarySerialize
         get
         {
             // A null instance gives 0 here, not SQL NULL.
-            return (System.Data.SqlTypes.SqlInt32)this._id;
+            return this._id;
         }
     }
     ///<Summary>
@@ -38,7 +38,7 @@ public struct FileConsistSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._name;
+            return this._name;
         }
     }
     ///<Summary>
@@ -48,7 +48,7 @@ public struct FileConsistSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._revcode;
+            return this._revcode;
         }
     }
     ///<Summary>
@@ -58,7 +58,7 @@ public struct FileConsistSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._revname;
+            return this._revname;
         }
     }
     ///<Summary>
@@ -68,7 +68,7 @@ public struct FileConsistSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._revdata;
+            return this._revdata;
         }
     }
     ///<Summary>

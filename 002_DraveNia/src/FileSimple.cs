@@ -33,7 +33,7 @@ public struct FileSimple : INullable, IBinarySerialize
         get
         {
             // A null instance returns 0 here, not SQL NULL.
-            return (System.Data.SqlTypes.SqlInt32)this._id;
+            return this._id;
         }
     }
     ///<Summary>
@@ -43,7 +43,7 @@ public struct FileSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlInt32)this._vid;
+            return this._vid;
         }
     }
     ///<Summary>
@@ -53,7 +53,7 @@ public struct FileSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._nowname;
+            return this._nowname;
         }
     }
     ///<Summary>
@@ -63,7 +63,7 @@ public struct FileSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._revcode;
+            return this._revcode;
         }
     }
     ///<Summary>
@@ -73,7 +73,7 @@ public struct FileSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._revname;
+            return this._revname;
         }
     }
     ///<Summary>
@@ -83,7 +83,7 @@ public struct FileSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._revdata;
+            return this._revdata;
         }
     }
     ///<Summary>
@@ -95,7 +95,7 @@ public struct FileSimple : INullable, IBinarySerialize
         {
             // isdeleted is kept as the integer parsed from the service text. It is not converted
             // to a boolean.
-            return (System.Data.SqlTypes.SqlInt32)this._isdeleted;
+            return this._isdeleted;
         }
     }
     ///<Summary>
@@ -107,7 +107,7 @@ public struct FileSimple : INullable, IBinarySerialize
         {
             // size is an Int32, so the service value must fit in Int32. Anything above 2147483647
             // makes the constructor throw.
-            return (System.Data.SqlTypes.SqlInt32)this._size;
+            return this._size;
         }
     }
     ///<Summary>

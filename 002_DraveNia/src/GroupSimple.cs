@@ -29,7 +29,7 @@ public struct GroupSimple : INullable, IBinarySerialize
         get
         {
             // Not null-aware. A null instance reports -1 or 0 depending on how it was made.
-            return (System.Data.SqlTypes.SqlInt32)this._id;
+            return this._id;
         }
     }
     ///<Summary>
@@ -39,7 +39,7 @@ public struct GroupSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._code;
+            return this._code;
         }
     }
     ///<Summary>
@@ -49,7 +49,7 @@ public struct GroupSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._name;
+            return this._name;
         }
     }
     ///<Summary>
@@ -59,7 +59,7 @@ public struct GroupSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._data_one;
+            return this._data_one;
         }
     }
     ///<Summary>
@@ -69,7 +69,7 @@ public struct GroupSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._data_two;
+            return this._data_two;
         }
     }
     ///<Summary>
@@ -79,7 +79,7 @@ public struct GroupSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._data_three;
+            return this._data_three;
         }
     }
     ///<Summary>

@@ -31,7 +31,7 @@ public struct JobSimple : INullable, IBinarySerialize
         {
             // Not null-aware. A null instance gives -1 when built from a missing record and 0 when
             // taken from Null.
-            return (System.Data.SqlTypes.SqlInt32)this._id;
+            return this._id;
         }
     }
     ///<Summary>
@@ -42,7 +42,7 @@ public struct JobSimple : INullable, IBinarySerialize
         get
         {
             // pid follows the same rule as id for null instances.
-            return (System.Data.SqlTypes.SqlInt32)this._pid;
+            return this._pid;
         }
     }
     ///<Summary>
@@ -52,7 +52,7 @@ public struct JobSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._code;
+            return this._code;
         }
     }
     ///<Summary>
@@ -62,7 +62,7 @@ public struct JobSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._name;
+            return this._name;
         }
     }
     ///<Summary>
@@ -72,7 +72,7 @@ public struct JobSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._data_one;
+            return this._data_one;
         }
     }
     ///<Summary>
@@ -82,7 +82,7 @@ public struct JobSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._data_two;
+            return this._data_two;
         }
     }
     ///<Summary>
@@ -92,7 +92,7 @@ public struct JobSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._data_three;
+            return this._data_three;
         }
     }
     ///<Summary>

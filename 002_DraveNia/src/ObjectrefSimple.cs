@@ -29,7 +29,7 @@ public struct ObjectrefSimple : INullable, IBinarySerialize
         {
             // A null instance reports 0 here. Unlike most of the other types, this one uses 0
             // rather than -1 for a missing record.
-            return (System.Data.SqlTypes.SqlInt32)this._id;
+            return this._id;
         }
     }
     ///<Summary>
@@ -39,7 +39,7 @@ public struct ObjectrefSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlInt32)this._pid;
+            return this._pid;
         }
     }
     ///<Summary>
@@ -49,7 +49,7 @@ public struct ObjectrefSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlInt32)this._defid;
+            return this._defid;
         }
     }
     ///<Summary>
@@ -59,7 +59,7 @@ public struct ObjectrefSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._description;
+            return this._description;
         }
     }
     ///<Summary>
@@ -70,7 +70,7 @@ public struct ObjectrefSimple : INullable, IBinarySerialize
         get
         {
             // flags is returned as a plain Int32. No bits are interpreted in this type.
-            return (System.Data.SqlTypes.SqlInt32)this._flags;
+            return this._flags;
         }
     }
     ///<Summary>

@@ -28,7 +28,7 @@ public struct OrganizationSimple : INullable, IBinarySerialize
         {
             // A null instance still returns the underlying int here: -1 when built from a null
             // record, 0 when taken from Null. Callers should check IsNull first.
-            return (System.Data.SqlTypes.SqlInt32)this._id;
+            return this._id;
         }
     }
     ///<Summary>
@@ -38,7 +38,7 @@ public struct OrganizationSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._code;
+            return this._code;
         }
     }
     ///<Summary>
@@ -48,7 +48,7 @@ public struct OrganizationSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._name;
+            return this._name;
         }
     }
     ///<Summary>
@@ -58,7 +58,7 @@ public struct OrganizationSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._shortname;
+            return this._shortname;
         }
     }
     ///<Summary>

@@ -31,7 +31,7 @@ public struct UserSimple : INullable, IBinarySerialize
         {
             // For a null instance this still yields a number: -1 from the constructor, 0 from
             // Null. IsNull is the only reliable test.
-            return (System.Data.SqlTypes.SqlInt32)this._id;
+            return this._id;
         }
     }
     ///<Summary>
@@ -41,7 +41,7 @@ public struct UserSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._login;
+            return this._login;
         }
     }
     ///<Summary>
@@ -51,7 +51,7 @@ public struct UserSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._email;
+            return this._email;
         }
     }
     ///<Summary>
@@ -61,7 +61,7 @@ public struct UserSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._firstname;
+            return this._firstname;
         }
     }
     ///<Summary>
@@ -71,7 +71,7 @@ public struct UserSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._middlename;
+            return this._middlename;
         }
     }
     ///<Summary>
@@ -81,7 +81,7 @@ public struct UserSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._lastname;
+            return this._lastname;
         }
     }
     ///<Summary>
@@ -91,7 +91,7 @@ public struct UserSimple : INullable, IBinarySerialize
     {
         get
         {
-            return (System.Data.SqlTypes.SqlString)this._description;
+            return this._description;
         }
     }
     ///<Summary>

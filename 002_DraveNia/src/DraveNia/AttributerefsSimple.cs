@@ -16,7 +16,7 @@ namespace DraveNia
 		Collection<AttributerefSimple> _items;
 		bool _isNull;
 
-		public SqlInt32 count { get { return (SqlInt32)(_items == null ? 0 : _items.Count); } }
+		public SqlInt32 count { get { return _items == null ? 0 : _items.Count; } }
 
 		public bool IsNull { get { return _isNull; } }
 

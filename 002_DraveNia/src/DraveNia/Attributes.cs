@@ -55,12 +55,12 @@ namespace DraveNia
 
 		public SqlInt32 IndexOf(SqlString value)
 		{
-			return (SqlInt32)_codes.IndexOf(value.Value);
+			return _codes.IndexOf(value.Value);
 		}
 
 		public SqlBoolean Contains(SqlString value)
 		{
-			return (SqlBoolean)(_codes.Contains(value.Value));
+			return _codes.Contains(value.Value);
 		}
 
 		[SqlMethod(IsMutator = true)]

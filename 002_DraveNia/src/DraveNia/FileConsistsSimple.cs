@@ -16,7 +16,7 @@ namespace DraveNia
 		Collection<FileConsistSimple> _items;
 		bool _isNull;
 
-		public SqlInt32 count { get { return (SqlInt32)(_items == null ? 0 : _items.Count); } }
+		public SqlInt32 count { get { return _items == null ? 0 : _items.Count; } }
 
 		public bool IsNull { get { return _isNull; } }
 
@@ -44,7 +44,7 @@ namespace DraveNia
 		public FileConsistSimple Item(int index)
 		{
 			// count is 0 when _items is null, so an empty list throws here before _items is used.
-			if (index < 0 || (SqlInt32)index >= count) { throw new Exception("Index out of range!"); }
+			if (index < 0 || index >= count) { throw new Exception("Index out of range!"); }
 			return _items[index];
 		}
 

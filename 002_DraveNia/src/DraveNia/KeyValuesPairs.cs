@@ -17,7 +17,7 @@ namespace DraveNia
 		Collection<KeyValuesPair> _items;
 		bool _isNull;
 
-		public SqlInt32 count { get { return (SqlInt32)(_items == null ? 0 : _items.Count); } }
+		public SqlInt32 count { get { return _items == null ? 0 : _items.Count; } }
 
 		public bool IsNull { get { return _isNull; } }
 
@@ -56,16 +56,16 @@ namespace DraveNia
 			for (int i = 0; i < count; i++)
 			{
 				KeyValuesPair item = _items[i];
-				if (item.key == key.Value) { return (SqlInt32)i; }
+				if (item.key == key.Value) { return i; }
 			}
-			return (SqlInt32)(-1);
+			return -1;
 		}
 
 		public KeyValuesPair ItemByIndex(SqlInt32 index)
 		{
 			// The bounds check uses count, which is 0 when _items is null, so an empty value
 			// throws here.
-			if (index.Value < 0 || (SqlInt32)index.Value >= count) { throw new Exception("Index out of range!"); }
+			if (index.Value < 0 || index.Value >= count) { throw new Exception("Index out of range!"); }
 			return _items[index.Value];
 		}
 
@@ -82,7 +82,7 @@ namespace DraveNia
 		[SqlMethod(IsMutator = true)]
 		public void RemoveAt(SqlInt32 index)
 		{
-			if (index.Value < 0 || (SqlInt32)index.Value >= count) { throw new Exception("Index out of range!"); }
+			if (index.Value < 0 || index.Value >= count) { throw new Exception("Index out of range!"); }
 			_items.RemoveAt(index.Value);
 		}
 

@@ -17,7 +17,7 @@ namespace DraveNia
 		Collection<object> _value;
 		bool _isNull;
 
-		public SqlInt32 count { get { return (SqlInt32)(_value == null ? 0 : _value.Count); } }
+		public SqlInt32 count { get { return _value == null ? 0 : _value.Count; } }
 
 		public bool IsNull { get { return _isNull; } }
 
@@ -54,63 +54,63 @@ namespace DraveNia
 		{
 			// count is 0 when _value is null, so an empty value throws here rather than failing on
 			// the collection.
-			if (index < 0 || (SqlInt32)index >= count) { throw new Exception("Index out of range!"); }
+			if (index < 0 || index >= count) { throw new Exception("Index out of range!"); }
 			if (_value[index] is OrganizationSimple) { return (OrganizationSimple)_value[index]; }
 			else { throw new Exception("Invalid value!"); }
 		}
 
 		public UserSimple AsUser(int index)
 		{
-			if (index < 0 || (SqlInt32)index >= count) { throw new Exception("Index out of range!"); }
+			if (index < 0 || index >= count) { throw new Exception("Index out of range!"); }
 			if (_value[index] is UserSimple) { return (UserSimple)_value[index]; }
 			else { throw new Exception("Invalid value!"); }
 		}
 
 		public GroupSimple AsGroup(int index)
 		{
-			if (index < 0 || (SqlInt32)index >= count) { throw new Exception("Index out of range!"); }
+			if (index < 0 || index >= count) { throw new Exception("Index out of range!"); }
 			if (_value[index] is GroupSimple) { return (GroupSimple)_value[index]; }
 			else { throw new Exception("Invalid value!"); }
 		}
 
 		public ClassificatorSimple AsClassificator(int index)
 		{
-			if (index < 0 || (SqlInt32)index >= count) { throw new Exception("Index out of range!"); }
+			if (index < 0 || index >= count) { throw new Exception("Index out of range!"); }
 			if (_value[index] is ClassificatorSimple) { return (ClassificatorSimple)_value[index]; }
 			else { throw new Exception("Invalid value!"); }
 		}
 
 		public DepartmentSimple AsDepartment(int index)
 		{
-			if (index < 0 || (SqlInt32)index >= count) { throw new Exception("Index out of range!"); }
+			if (index < 0 || index >= count) { throw new Exception("Index out of range!"); }
 			if (_value[index] is DepartmentSimple) { return (DepartmentSimple)_value[index]; }
 			else { throw new Exception("Invalid value!"); }
 		}
 
 		public JobSimple AsJob(int index)
 		{
-			if (index < 0 || (SqlInt32)index >= count) { throw new Exception("Index out of range!"); }
+			if (index < 0 || index >= count) { throw new Exception("Index out of range!"); }
 			if (_value[index] is JobSimple) { return (JobSimple)_value[index]; }
 			else { throw new Exception("Invalid value!"); }
 		}
 
 		public ObjectrefSimple AsObjectref(int index)
 		{
-			if (index < 0 || (SqlInt32)index >= count) { throw new Exception("Index out of range!"); }
+			if (index < 0 || index >= count) { throw new Exception("Index out of range!"); }
 			if (_value[index] is ObjectrefSimple) { return (ObjectrefSimple)_value[index]; }
 			else { throw new Exception("Invalid value!"); }
 		}
 
 		public FileSimple AsFile(int index)
 		{
-			if (index < 0 || (SqlInt32)index >= count) { throw new Exception("Index out of range!"); }
+			if (index < 0 || index >= count) { throw new Exception("Index out of range!"); }
 			if (_value[index] is FileSimple) { return (FileSimple)_value[index]; }
 			else { throw new Exception("Invalid value!"); }
 		}
 
 		public SqlDateTime AsDateTime(int index)
 		{
-			if (index < 0 || (SqlInt32)index >= count) { throw new Exception("Index out of range!"); }
+			if (index < 0 || index >= count) { throw new Exception("Index out of range!"); }
 			// Dates are held as strings and parsed on every call, using the invariant culture
 			// against Constants.formats. A string that matches no format throws, and the message
 			// includes that text.
@@ -131,7 +131,7 @@ namespace DraveNia
 
 		public SqlDecimal AsDecimal(int index)
 		{
-			if (index < 0 || (SqlInt32)index >= count) { throw new Exception("Index out of range!"); }
+			if (index < 0 || index >= count) { throw new Exception("Index out of range!"); }
 			// Only elements stored as decimal qualify here. A numeric string throws "Invalid
 			// value!".
 			if (_value[index] is decimal) { return new SqlDecimal(Convert.ToDecimal(_value[index])); }
@@ -140,7 +140,7 @@ namespace DraveNia
 
 		public SqlInt32 AsInteger(int index)
 		{
-			if (index < 0 || (SqlInt32)index >= count) { throw new Exception("Index out of range!"); }
+			if (index < 0 || index >= count) { throw new Exception("Index out of range!"); }
 			// Integers are held as strings and parsed with the current culture. A decimal element
 			// is not accepted, and a string such as "1.5" throws with the text in the message.
 			if (_value[index] is string) 
@@ -160,7 +160,7 @@ namespace DraveNia
 
 		public SqlString AsString(int index)
 		{
-			if (index < 0 || (SqlInt32)index >= count) { throw new Exception("Index out of range!"); }
+			if (index < 0 || index >= count) { throw new Exception("Index out of range!"); }
 			// Gives display text for any element: the name for most references, the description
 			// for users and object references, and nowname for files. Decimals use "G", which
 			// keeps their scale, so 1.50m gives "1.50".
