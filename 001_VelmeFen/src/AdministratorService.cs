@@ -90,8 +90,7 @@ namespace VelmeFen
                 // The container keeps cookies set by the login call and sends them with every
                 // later call on this same instance. A session held in cookies therefore depends on
                 // reusing _service, not on creating a new one.
-                CookieContainer cookieContainer = new CookieContainer();
-                _service.CookieContainer = cookieContainer;
+                _service.CookieContainer = new CookieContainer();
                 
                 try
                 {

@@ -187,9 +187,9 @@ public struct StatusSimple : INullable, IBinarySerialize
     {
         get 
         {
-            StatusSimple pairs = new StatusSimple();
-            pairs._isNull = true;
-            return pairs;
+            StatusSimple status = new StatusSimple();
+            status._isNull = true;
+            return status;
         }
     }
 
